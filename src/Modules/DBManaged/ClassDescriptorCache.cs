@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+
+using Autodesk.AutoCAD.Interop;
+using Autodesk.AutoCAD.Interop.Common;
+using Autodesk.AutoCAD.DatabaseServices;
+
+
+namespace Autodesk.RalteLix.PropertyManagement
+{
+    class ClassDescriptorCache : CacheBase
+    {
+        Dictionary<System.Type, ClassDescriptor> m_mapTypeToClassDesc =
+            new Dictionary<System.Type, ClassDescriptor>();
+
+        public ClassDescriptorCache()
+        {
+        }
+        public void insert( Type type, ClassDescriptor desc )
+        {
+            if (!m_mapTypeToClassDesc.ContainsKey(type))
+            {
+                m_mapTypeToClassDesc[type] = desc;
+            }
+        }
+        public bool find(Type type, out ClassDescriptor desc)
+        {
+            desc = null;
+            if (find(type))
+                return true;
+
+            ClassDescriptor descTmp = null;
+            if (m_mapTypeToClassDesc.TryGetValue(type, out descTmp))
+            {
+                desc = descTmp;
+                return true;
+            }
+            return false;
+        }
+    }
+}
