@@ -16,8 +16,6 @@ using Autodesk.AutoCAD.Interop.Common;
 
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.GraphicsInterface;
-using Autodesk.AutoCAD.GraphicsSystem;
 
 #endregion
 

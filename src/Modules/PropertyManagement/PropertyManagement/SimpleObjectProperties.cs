@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Specialized;
 
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.GraphicsInterface;
 
 namespace Autodesk.RalteLix.PropertyManagement
 {

@@ -65,6 +65,25 @@ namespace Autodesk.RalteLix.PropertyManagement
         {
         }
 
+        public virtual object getPropertyValue(object obj)
+        {
+            if (obj is TTYPE == false)
+                return null;
+
+            try
+            {
+                TTYPE tObj = (TTYPE)obj;
+                return getValueInterop((IAcadObject)tObj.AcadObject);
+            }
+            catch (Exception)
+            {
+                if (!m_ignoreExceptions)
+                    throw;
+            }
+
+            return null;
+        }
+
         protected virtual object getValueInterop(IAcadObject acadObj)
         {       
             return acadObj.GetType().InvokeMember(Property, 

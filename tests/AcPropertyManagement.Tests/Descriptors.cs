@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using Autodesk.RalteLix.PropertyManagement;
+using Xunit;
+
+// The plug-in's files, its static caches and the console are shared by every test.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AcPropertyManagement.Tests
+{
+    /// <summary>
+    /// Writes descriptors into the Properties folder the way the plug-in's REPORT does.
+    /// </summary>
+    static class Descriptors
+    {
+        public static void Write(params Type[] types)
+        {
+            foreach (Type type in types)
+            {
+                using (FileStream fs = new FileStream(PropertyUtilities.getStorageName(type), FileMode.Create))
+                {
+                    if (type.IsEnum)
+                    {
+                        EnumerationDescriptor ed = new EnumerationDescriptor(type);
+                        ed.buildItems();
+                        new XmlSerializer(typeof(EnumerationDescriptor)).Serialize(fs, ed);
+                    }
+                    else
+                    {
+                        ClassDescriptor cd = new ClassDescriptor(type);
+                        cd.buildProperties();
+                        new XmlSerializer(typeof(ClassDescriptor)).Serialize(fs, cd);
+                    }
+                }
+            }
+            CacheManager.clearAll();
+        }
+    }
+}

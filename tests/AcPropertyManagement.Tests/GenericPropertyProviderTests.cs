@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Autodesk.RalteLix.PropertyManagement;
+using Xunit;
+
+namespace AcPropertyManagement.Tests
+{
+    public class Panel
+    {
+        public string Label { get; set; }
+
+        public double Width { get; set; }
+    }
+
+    public class GenericPropertyProviderTests
+    {
+        [Fact]
+        public void FindsTheOneDifferingValueOfTwoPlainObjects()
+        {
+            Descriptors.Write(typeof(Panel));
+            GenericPropertyProvider provider = new GenericPropertyProvider(
+                new Panel { Label = "A", Width = 2.0 }, new Panel { Label = "B", Width = 2.0 });
+
+            Assert.True(provider.collectProperties());
+
+            List<string> differing = new List<string>();
+            foreach (IPropertyDescriptor pd in provider.PropertyDescriptors)
+            {
+                if (!PropertyUtilities.valuesAreEqual(provider.objectPropertiesAt(0).getValue(pd), provider.objectPropertiesAt(1).getValue(pd), pd))
+                    differing.Add(pd.Name);
+            }
+            Assert.Equal(new[] { "Label" }, differing);
+            Assert.Equal(2, provider.PropertyDescriptors.Count);
+            Assert.False(provider.arePropertiesEquivalent());
+        }
+    }
+}
