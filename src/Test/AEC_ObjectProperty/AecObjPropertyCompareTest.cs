@@ -96,6 +96,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 	{
 	}
 
+	[CommandMethod( "COMPARE" )]
 	public void Compare()
 	{
 		Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -246,6 +247,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		}
 	}
 	
+	[CommandMethod( "REPORT" )]
 	public void Report()
 	{
 		Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -278,6 +280,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		}
 	}
 
+	[CommandMethod( "REPORTBYASSEMBLY" )]
 	public void ReportByAssembly()
 	{
 		Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -309,6 +312,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		}
 	}
 
+	[CommandMethod( "REVERSEREPORT" )]
 	public void ReverseReport()
 	{
 		Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -536,6 +540,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		sw.Write( '\t' );
 	}
 
+	[CommandMethod( "GENERATEPROPERTYXLS" )]
 	public void GeneratePropertyXLS()
 	{
 		ArrayList fileList = new ArrayList();
@@ -661,6 +666,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		}
 	}
 
+	[CommandMethod( "PERFORMANCETUNEDRAWINGCOMPARE" )]
 	public void PerformanceTuneDrawingCompare()
 	{
 		Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
