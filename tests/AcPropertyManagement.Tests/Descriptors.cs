@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Linq;
 using System.IO;
 using System.Xml.Serialization;
 using Autodesk.RalteLix.PropertyManagement;
@@ -34,6 +36,33 @@ namespace AcPropertyManagement.Tests
                     }
                 }
             }
+            CacheManager.clearAll();
+        }
+
+        public static IPropertyDescriptor Find(ArrayList descriptors, string name)
+        {
+            foreach (IPropertyDescriptor pd in descriptors)
+            {
+                if (pd.Name == name)
+                    return pd;
+            }
+            return null;
+        }
+
+        public static string[] DisplayNames(ArrayList descriptors)
+        {
+            return descriptors.Cast<IPropertyDescriptor>().Select(pd => pd.DisplayName).ToArray();
+        }
+
+        /// <summary>
+        /// Marks a property of a written class descriptor as left out of comparisons.
+        /// </summary>
+        public static void Exclude(Type type, string property)
+        {
+            ClassDescriptor cd = ClassDescriptor.read(type);
+            ((PropertyDescriptor)cd.LocalizableProperties[cd.findLocalizableMember(property)]).CompareType = CompareType.Exclude;
+            using (FileStream fs = new FileStream(PropertyUtilities.getStorageName(type), FileMode.Create))
+                new XmlSerializer(typeof(ClassDescriptor)).Serialize(fs, cd);
             CacheManager.clearAll();
         }
     }

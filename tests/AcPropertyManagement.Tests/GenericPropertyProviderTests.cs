@@ -4,13 +4,6 @@ using Xunit;
 
 namespace AcPropertyManagement.Tests
 {
-    public class Panel
-    {
-        public string Label { get; set; }
-
-        public double Width { get; set; }
-    }
-
     public class GenericPropertyProviderTests
     {
         [Fact]
@@ -31,6 +24,19 @@ namespace AcPropertyManagement.Tests
             Assert.Equal(new[] { "Label" }, differing);
             Assert.Equal(2, provider.PropertyDescriptors.Count);
             Assert.False(provider.arePropertiesEquivalent());
+        }
+
+        [Fact]
+        public void ExactClassTypeEquivalenceRequiresTheSameClass()
+        {
+            Descriptors.Write(typeof(Panel));
+            Panel panel = new Panel { Label = "A" };
+            WidePanel wide = new WidePanel { Label = "A" };
+
+            Assert.True(new GenericPropertyProvider(panel, wide).collectProperties());
+            Assert.True(new GenericPropertyProvider(panel, wide).arePropertiesEquivalent());
+            Assert.False(new GenericPropertyProvider(panel, wide, true).collectProperties());
+            Assert.False(new GenericPropertyProvider(panel, wide, true).arePropertiesEquivalent());
         }
     }
 }

@@ -1,4 +1,7 @@
+using System.IO;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.RalteLix.PropertyManagement;
 using Xunit;
 
 namespace AcPropertyManagement.Tests
@@ -11,6 +14,7 @@ namespace AcPropertyManagement.Tests
         [Fact]
         public void TypedCommandsDrawCompareAndListProperties()
         {
+            File.Delete(PropertyUtilities.getStorageName(typeof(Point3d)));   // REPORT does not document it
             Descriptors.Write(typeof(Line), typeof(Curve));
 
             string printed = Drawing.Type(AcadHost.Program.Main,

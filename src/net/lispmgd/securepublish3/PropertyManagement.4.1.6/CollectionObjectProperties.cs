@@ -119,6 +119,7 @@ namespace Autodesk.RalteLix.PropertyManagement
                     val = null;
                     try
                     {
+                        iter.MoveNext();
                         val = iter.Current;
                         if (isValueComplex(val))
                         {

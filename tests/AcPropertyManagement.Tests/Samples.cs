@@ -1,0 +1,72 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.RalteLix;
+using Autodesk.RalteLix.PropertyManagement;
+
+namespace AcPropertyManagement.Tests
+{
+    public class Panel
+    {
+        public string Label { get; set; }
+
+        public double Width { get; set; }
+    }
+
+    public class WidePanel : Panel
+    {
+    }
+
+    public class Counts : List<int>
+    {
+    }
+
+    public class Bin : List<int>, IDisposable
+    {
+        public bool Disposed { get; private set; }
+
+        public void Dispose()
+        {
+            Disposed = true;
+        }
+    }
+
+    public class Shelf
+    {
+        public Panel Top { get; set; }
+
+        public OpenMode Mode { get; set; }
+
+        public Counts Items { get; set; }
+    }
+
+    /// <summary>
+    /// A drawing object that refers to another one, as the host's entities may.
+    /// </summary>
+    public class Tag : Entity
+    {
+        public ObjectId Target { get; set; }
+
+        public Point3d Position { get; set; }
+    }
+
+    /// <summary>
+    /// Provides the properties of two shelves' top panels.
+    /// </summary>
+    public class TopPanelFactory : IPropertyProviderFactory
+    {
+        public IPropertyProvider createProvider(object object1, object object2, IPropertyProvider parent)
+        {
+            return new GenericPropertyProvider(((Shelf)object1).Top, ((Shelf)object2).Top);
+        }
+
+        public PropertyCollectionBehaviorType Behavior { get; set; } = PropertyCollectionBehaviorType.Append;
+
+        public ArrayList SupportedTypes
+        {
+            get { return new ArrayList { typeof(Shelf) }; }
+        }
+    }
+}
