@@ -39,10 +39,13 @@ namespace AcadHost
             foreach (IExtensionApplication application in instances.Values)
                 application.Initialize();
 
-            string name;
-            while (prompt() && (name = Console.ReadLine()) != null && !name.Trim().Equals("QUIT", StringComparison.OrdinalIgnoreCase))
+            while (true)
             {
-                name = name.Trim();
+                Console.Write("Command: ");
+                string name = Console.ReadLine()?.Trim();
+                if (name == null || name.Equals("QUIT", StringComparison.OrdinalIgnoreCase))
+                    break;
+
                 MethodInfo method;
                 try
                 {
@@ -52,10 +55,10 @@ namespace AcadHost
                         properties();
                     else if (commands.TryGetValue(name, out method))
                     {
-                        object target;
+                        object target = null;
                         if (!method.IsStatic && !instances.TryGetValue(method.DeclaringType, out target))
                             target = instances[method.DeclaringType] = Activator.CreateInstance(method.DeclaringType);
-                        method.Invoke(method.IsStatic ? null : instances[method.DeclaringType], null);
+                        method.Invoke(target, null);
                     }
                     else
                         Console.Write("Unknown command");
@@ -73,12 +76,6 @@ namespace AcadHost
 
             foreach (IExtensionApplication application in instances.Values)
                 application.Terminate();
-        }
-
-        private static bool prompt()
-        {
-            Console.Write("Command: ");
-            return true;
         }
 
         private static void line()

@@ -65,7 +65,7 @@ namespace Autodesk.AutoCAD.Runtime
 
     public class Exception : System.Exception
     {
-        public Exception(ErrorStatus status) : base(status.ToString())
+        internal Exception(ErrorStatus status) : base(status.ToString())
         {
             ErrorStatus = status;
         }
