@@ -155,6 +155,7 @@ namespace Autodesk.RalteLix.PropertyManagement
       }
       catch
       {
+        rc = false;
         PropertyUtilities.abort(trans2);
         PropertyUtilities.abort(trans1);
       }

@@ -71,7 +71,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 			}
 			set
 			{
-				m_allowNullObjects = true;
+				m_allowNullObjects = value;
 			}
 		}
 		//if true the list for properties excludes that with
@@ -252,7 +252,8 @@ namespace Autodesk.RalteLix.PropertyManagement
 
 		public string getFormattedValue(IPropertyDescriptor propDesc)
 		{
-			return getConvertedValue(getValue(propDesc)).ToString();
+			object value = getConvertedValue(getValue(propDesc));
+			return value != null ? value.ToString() : string.Empty;
 		}
 
 		public Type CommonType
@@ -285,7 +286,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 			{
 				ClassDescriptor classDesc = null;
 				Type type = CommonType;
-				while (classDesc == null)
+				while (classDesc == null && type != null)
 				{
 					classDesc = findClassDescriptor(type);
 					//go to the base 

@@ -216,7 +216,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 
             PropertyProxy dontInclude = m_excludedProperties.DefaultProperties[index] as PropertyProxy;
 
-            return true;
+            return !isDerivedFrom(mi.ReflectedType, dontInclude);
         }
 
         protected NamespaceDescriptor getNamespace(string fullname)

@@ -79,6 +79,15 @@ namespace AcPropertyManagement.Tests
         }
 
         [Fact]
+        public void ANestedObjectThatCannotBeOpenedFailsTheCollection()
+        {
+            ObjectId tag1 = addTag(m_db.BlockTableId), tag2 = addTag(m_db.BlockTableId);
+
+            Assert.False(new PropertyManager().getProperties(tag1, tag2).collectProperties());
+            Assert.False(new PropertyManager().getProperties(tag1, tag2).collectProperties());
+        }
+
+        [Fact]
         public void NullObjectsAreEquivalentOnlyToEachOther()
         {
             PropertyManager manager = new PropertyManager();

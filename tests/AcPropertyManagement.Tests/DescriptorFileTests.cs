@@ -92,10 +92,20 @@ namespace AcPropertyManagement.Tests
             Assert.Equal("Skipping Hidden - not visible\n", message);
             Assert.False(validator.isTypeExportable(null, ref message));
             Assert.Equal("Skipping type - is null\n", message);
+            Assert.False(new Validator().allows(typeof(Line).GetProperty("GeometricExtents")));
+            Assert.True(new Validator().allows(typeof(Line).GetProperty("Length")));
         }
 
         private class Hidden
         {
+        }
+
+        private class Validator : ClassValidator
+        {
+            public bool allows(System.Reflection.MemberInfo mi)
+            {
+                return isAllowed(mi);
+            }
         }
 
         [Fact]

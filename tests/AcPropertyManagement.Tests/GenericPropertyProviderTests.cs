@@ -24,6 +24,9 @@ namespace AcPropertyManagement.Tests
             Assert.Equal(new[] { "Label" }, differing);
             Assert.Equal(2, provider.PropertyDescriptors.Count);
             Assert.False(provider.arePropertiesEquivalent());
+            Assert.Equal(1, provider.indexOf(provider.objectAt(1)));
+            provider.AllowNullObjects = false;
+            Assert.False(provider.objectPropertiesAt(0).AllowNullObjects);
         }
 
         [Fact]

@@ -32,6 +32,19 @@ namespace AcPropertyManagement.Tests
         }
 
         [Fact]
+        public void NullObjectsAndValuesAndUnnamedItemsReadWithoutErrors()
+        {
+            Descriptors.Write(typeof(Shelf), typeof(Panel), typeof(OpenMode));
+            GenericObjectProperties props = new GenericObjectProperties(new Shelf());
+
+            Assert.True(props.collectProperties());
+
+            Assert.Equal(string.Empty, props.getFormattedValue(Descriptors.Find(props.PropertyDescriptors, "Top")));
+            Assert.Null(new GenericObjectProperties(null).CommonClassDescriptor);
+            Assert.Equal("*Item 0", new CollectionPropertyDescriptor { DisplayName = "Item" }.Description);
+        }
+
+        [Fact]
         public void AutocadObjectPropertiesReadTheObjectThroughItsId()
         {
             Descriptors.Write(typeof(Line), typeof(Curve));

@@ -112,6 +112,10 @@ namespace AcPropertyManagement.Tests
             IPropertyProvider locations = (IPropertyProvider)byObject.objectPropertiesAt(0).getValue((IPropertyDescriptor)byObject.PropertyDescriptors[1]);
             Assert.Equal(new Point3d(2.5, 3, 0), locations.objectAt(1));
             Assert.False(byObject.arePropertiesEquivalent());
+            Assert.Equal(1, byObject.indexOf(byObject.objectAt(1)));
+            LineProvider oneNull = new LineProvider(open(line), null, null);
+            Assert.True(oneNull.collectProperties());
+            Assert.Equal(string.Empty, oneNull.objectPropertiesAt(1).getFormattedValue((IPropertyDescriptor)oneNull.PropertyDescriptors[0]));
 
             LineProvider byId = new LineProvider(line, same, null);
             Assert.True(byId.collectProperties());

@@ -670,6 +670,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 				catch
 				{
 					// The operation failed or was aborted. Abort ends the transaction. Any changes are discarded.
+					bResult = false;
 					PropertyUtilities.abort(tr);
 				}
 			}

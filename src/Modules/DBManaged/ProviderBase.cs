@@ -314,9 +314,9 @@ namespace Autodesk.RalteLix.PropertyManagement
         public virtual int indexOf(object obj)
         {
             if (obj == m_objProps1.TargetObject)
-                return 1;
+                return 0;
             else if (obj == m_objProps2.TargetObject)
-                return 2;
+                return 1;
             return -1;
         }
 

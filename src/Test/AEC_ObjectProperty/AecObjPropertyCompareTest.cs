@@ -726,7 +726,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 			}
 		}
 
-		string s = string.Format( "\nMilliseconds: Old {0} \tNew {1}", ts2.Milliseconds.ToString(), ts1.Milliseconds.ToString() );
+		string s = string.Format( "\nMilliseconds: Old {0} \tNew {1}", ((long)ts2.TotalMilliseconds).ToString(), ((long)ts1.TotalMilliseconds).ToString() );
 		ed.WriteMessage( s );
 	}
 

@@ -308,8 +308,8 @@ namespace Autodesk.RalteLix.PropertyManagement
 
         private int m_index = -1;
         private object m_parentCollection;
-        private string m_localName = null;
-        private string m_localDescription = null;
+        private string m_localName = string.Empty;
+        private string m_localDescription = string.Empty;
         private static bool m_bIsCultureRightToLeftInitialized;
         private static bool m_bIsCultureRightToLeft = false;
     }

@@ -383,7 +383,8 @@ namespace Autodesk.RalteLix.PropertyManagement
         /// <returns>A formatted string representing the property value</returns>
         public virtual string getFormattedValue(IPropertyDescriptor propDesc)
         {
-            return getValue(propDesc).ToString();
+            object value = getValue(propDesc);
+            return value != null ? value.ToString() : string.Empty;
         }
 
 

@@ -370,10 +370,10 @@ namespace Autodesk.RalteLix.PropertyManagement
         public virtual int indexOf(object obj)
         {
             if (obj == m_objProps1.TargetObject)
-                return 1;
+                return 0;
 
             if (obj == m_objProps2.TargetObject)
-                return 2;
+                return 1;
 
             return -1;
         }
