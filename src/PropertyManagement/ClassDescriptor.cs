@@ -398,10 +398,10 @@ namespace Autodesk.RalteLix.PropertyManagement
         {
             public int Compare(object x, object y)
             {
-                Type mix = x as Type;
-                Type miy = y as Type;
+                Type typeX = x as Type;
+                Type typeY = y as Type;
 
-                return mix.FullName.CompareTo(miy.FullName);
+                return typeX.FullName.CompareTo(typeY.FullName);
             }
         }
     }

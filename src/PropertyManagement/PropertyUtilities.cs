@@ -848,20 +848,20 @@ namespace Autodesk.RalteLix.PropertyManagement
             return value1.Equals(value2);
         }
 
-        static int getCount(System.Collections.IEnumerable enumberable)
+        static int getCount(System.Collections.IEnumerable enumerable)
         {
             int   count = 0;
 
-            if (enumberable is System.Collections.ICollection)
+            if (enumerable is System.Collections.ICollection)
             {
                 System.Collections.ICollection colEnumerator =
-                    enumberable as System.Collections.ICollection;
+                    enumerable as System.Collections.ICollection;
 
                 count = colEnumerator.Count;
             }
             else
             {
-                IEnumerator ienumEnumerator1 = enumberable.GetEnumerator();
+                IEnumerator ienumEnumerator1 = enumerable.GetEnumerator();
 
                 while (ienumEnumerator1.MoveNext())
                     count++;

@@ -20,9 +20,9 @@ namespace Autodesk.RalteLix.PropertyManagement
         {
         }
 
-        public SimplePropertyDescriptor(string interalName)
+        public SimplePropertyDescriptor(string internalName)
         {
-            Name = interalName;
+            Name = internalName;
         }
 
         public SimplePropertyDescriptor(string internalName, string displayName)
@@ -31,9 +31,9 @@ namespace Autodesk.RalteLix.PropertyManagement
             DisplayName = displayName;
         }
 
-        public SimplePropertyDescriptor(string interalName, string displayName, string description)
+        public SimplePropertyDescriptor(string internalName, string displayName, string description)
         {
-            Name = interalName;
+            Name = internalName;
             DisplayName = displayName;
             Description = description;
         }
@@ -193,8 +193,8 @@ namespace Autodesk.RalteLix.PropertyManagement
         {
             if(other is IPropertyDescriptor)
             {
-                IPropertyDescriptor other_PropertyDescriptor = other as IPropertyDescriptor;
-                return other_PropertyDescriptor.Name == this.Name;
+                IPropertyDescriptor otherDesc = other as IPropertyDescriptor;
+                return otherDesc.Name == this.Name;
             }
 
             return false;

@@ -11,7 +11,7 @@ namespace Autodesk.RalteLix.PropertyManagement
         public PropertyDescriptorCacheItem(ArrayList propertyDescriptors, ArrayList classHierarchy)
         {
             m_propDescs = propertyDescriptors.Clone() as ArrayList;
-            m_classHierachy = classHierarchy;
+            m_classHierarchy = classHierarchy;
         }
         public ArrayList PropertyDescriptors
         {
@@ -19,12 +19,12 @@ namespace Autodesk.RalteLix.PropertyManagement
         }
         public ArrayList ClassHierarchy
         {
-            get { return m_classHierachy; }
+            get { return m_classHierarchy; }
         }
         // Private CTOR - prevent creation via this constructor
         private PropertyDescriptorCacheItem() { }
 
         ArrayList m_propDescs = new ArrayList();
-        ArrayList m_classHierachy = new ArrayList();
+        ArrayList m_classHierarchy = new ArrayList();
     }
 }

@@ -519,10 +519,10 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 
 		if( ClassValidator.isEnumeration( baseType ) )
 		{
-			EnumerationDescriptor ed2 = new EnumerationDescriptor( baseType );
-			ed2.buildItems();
+			EnumerationDescriptor enumDesc = new EnumerationDescriptor( baseType );
+			enumDesc.buildItems();
 			XmlSerializer xml = new XmlSerializer( typeof( EnumerationDescriptor ) );
-			xml.Serialize( fs, ed2 );
+			xml.Serialize( fs, enumDesc );
 		}
 		else
 		{
@@ -534,7 +534,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		fs.Close();
 	}
 
-	internal void WritItem( StreamWriter sw, object obj )
+	internal void WriteItem( StreamWriter sw, object obj )
 	{
 		sw.Write( obj.ToString() );
 		sw.Write( '\t' );
@@ -560,25 +560,25 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 				using( StreamWriter sw = new StreamWriter( @"C:\GeneratePropertyXLS.txt" ) )
 				{
 					// Container information
-					WritItem( sw, "Type" );
-					WritItem( sw, "FullClass" );
-					WritItem( sw, "LocalText" );
-					WritItem( sw, "ResourceDll" );
-					WritItem( sw, "ResourceId" );
+					WriteItem( sw, "Type" );
+					WriteItem( sw, "FullClass" );
+					WriteItem( sw, "LocalText" );
+					WriteItem( sw, "ResourceDll" );
+					WriteItem( sw, "ResourceId" );
 
 					// Conents information
-					WritItem( sw, "Property" );
-					WritItem( sw, "Description" );
-					WritItem( sw, "DisplayName" );
+					WriteItem( sw, "Property" );
+					WriteItem( sw, "Description" );
+					WriteItem( sw, "DisplayName" );
 					
-					WritItem( sw, "ResourceDll" );
-					WritItem( sw, "ResourceId" );
+					WriteItem( sw, "ResourceDll" );
+					WriteItem( sw, "ResourceId" );
 
-					WritItem( sw, "CompareType" );
-					WritItem( sw, "EditorType" );
-					WritItem( sw, "ReturnType" );
-					WritItem( sw, "UnitType" );
-					WritItem( sw, "UsedInCompare" );
+					WriteItem( sw, "CompareType" );
+					WriteItem( sw, "EditorType" );
+					WriteItem( sw, "ReturnType" );
+					WriteItem( sw, "UnitType" );
+					WriteItem( sw, "UsedInCompare" );
 					sw.WriteLine( "Category" );
 
 					foreach( string filename in fileList )
@@ -594,20 +594,20 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 							if( !bRes )
 								continue;
 							
-							EnumerationDescriptor ed2 = null;
+							EnumerationDescriptor enumDesc = null;
 							ClassDescriptor cd = null;
 							if( ClassValidator.isEnumeration( t2 ) )
 							{
-								ed2 = PropertyUtilities.loadEnumerationDescriptor( t2 );
-								if( ed2 != null )
+								enumDesc = PropertyUtilities.loadEnumerationDescriptor( t2 );
+								if( enumDesc != null )
 								{
-									string partialLine = string.Format( "Enum\t{0}\t{1}\t\t", ed2.FullName, ed2.LocalName );
-									foreach( EnumerationItemDescriptor eid in ed2.Enumerations )
+									string partialLine = string.Format( "Enum\t{0}\t{1}\t\t", enumDesc.FullName, enumDesc.LocalName );
+									foreach( EnumerationItemDescriptor eid in enumDesc.Enumerations )
 									{
-										WritItem( sw, partialLine );
-										WritItem( sw, eid.Name );
-										WritItem( sw, eid.LocalDescription );
-										WritItem( sw, eid.LocalName );
+										WriteItem( sw, partialLine );
+										WriteItem( sw, eid.Name );
+										WriteItem( sw, eid.LocalDescription );
+										WriteItem( sw, eid.LocalName );
 										sw.WriteLine( eid.LocalName );
 									}
 								}
@@ -621,16 +621,16 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 
 									foreach( PropertyDescriptor pd in cd.LocalizableProperties )
 									{
-										WritItem( sw, partialLine );
-										WritItem( sw, pd.Name );
-										WritItem( sw, pd.Description );
-										WritItem( sw, pd.DisplayName );
-										WritItem( sw, pd.LocalName.ResourceDllName );
-										WritItem( sw, pd.LocalName.ResourceId );
-										WritItem( sw, pd.CompareType );
-										WritItem( sw, pd.EditorType );
-										WritItem( sw, pd.ReturnType );
-										WritItem( sw, pd.UnitType );
+										WriteItem( sw, partialLine );
+										WriteItem( sw, pd.Name );
+										WriteItem( sw, pd.Description );
+										WriteItem( sw, pd.DisplayName );
+										WriteItem( sw, pd.LocalName.ResourceDllName );
+										WriteItem( sw, pd.LocalName.ResourceId );
+										WriteItem( sw, pd.CompareType );
+										WriteItem( sw, pd.EditorType );
+										WriteItem( sw, pd.ReturnType );
+										WriteItem( sw, pd.UnitType );
 										sw.WriteLine( pd.UsedInCompare );
 									}
 
@@ -642,9 +642,9 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 									{
 										foreach( PropertyProxy cp in cd.DefaultProperties )
 										{
-											WritItem( sw, partialLine );
-											WritItem( sw, cp.Method );
-											WritItem( sw, cp.ProxyCompareType );
+											WriteItem( sw, partialLine );
+											WriteItem( sw, cp.Method );
+											WriteItem( sw, cp.ProxyCompareType );
 											sw.WriteLine( cp.DeclaringType );
 										}
 									}

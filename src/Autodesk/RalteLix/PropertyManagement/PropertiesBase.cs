@@ -464,16 +464,16 @@ namespace Autodesk.RalteLix.PropertyManagement
 				{
 					continue;
 				}
-				object obj2 = null;
+				object value = null;
 				try
 				{
-					obj2 = propDesc.getValue(obj);
+					value = propDesc.getValue(obj);
 					if (propDesc.CompareType == CompareType.Include_NoProperties)
 					{
 						//here we just indicate whether this object actually has a value
 						//for this property, i.e. handle meta properties like null or not null
-						string strObjectState = PropertyUtilities.getCompareStateAsString(!isNull, obj2 != null);
-						obj2 = strObjectState;
+						string strObjectState = PropertyUtilities.getCompareStateAsString(!isNull, value != null);
+						value = strObjectState;
 					}
 					//here, we have a complex object that inherits from
 					//an ArrayList or a HybridDictionary
@@ -483,15 +483,15 @@ namespace Autodesk.RalteLix.PropertyManagement
 					//collectionChildren[0]
 					//collectionChildren[1]
 					//
-					else if (isValueComplex(obj2))
+					else if (isValueComplex(value))
 					{
-						obj2 = getSubproperties(obj2, propDesc.DisplayName);
+						value = getSubproperties(value, propDesc.DisplayName);
 					}
 				}
 				catch
 				{
 				}
-				m_propValues.Add(propDesc, obj2);
+				m_propValues.Add(propDesc, value);
 
 			}
 			return result;

@@ -77,9 +77,9 @@ namespace Autodesk.RalteLix.PropertyManagement
 		{
 			if (other is PropertyProxy)
 			{
-				PropertyProxy comparer = (PropertyProxy)other;
+				PropertyProxy otherProxy = (PropertyProxy)other;
 				//shallow comparison for the moment
-				return comparer.Method == Method;
+				return otherProxy.Method == Method;
 			}
 			return false;
 		}
