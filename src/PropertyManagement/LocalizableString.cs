@@ -172,7 +172,7 @@ namespace Autodesk.RalteLix.PropertyManagement
                 // Translate the supplied name to its associated resource dll file
                 string absolutePathToLoad = buildResourceDllName(m_resourceDllName);
 
-                bool loadedToGet = true;
+                bool alreadyLoaded = true;
 
                 // Check whether the supplied resource dll is already
                 //  loaded...
@@ -180,7 +180,7 @@ namespace Autodesk.RalteLix.PropertyManagement
                 if (hResourceDll == IntPtr.Zero)
                 {
                     // Since it's not, let's load it...
-                    loadedToGet = false;
+                    alreadyLoaded = false;
 
                     hResourceDll = LoadLibraryEx(absolutePathToLoad,
                           IntPtr.Zero,
@@ -192,24 +192,23 @@ namespace Autodesk.RalteLix.PropertyManagement
                     }
                 }
 
-                uint resourceIdentifier = m_resourceId;
                 StringBuilder resourceString = new StringBuilder(255);
 
-                int windowCreated = LoadString(
+                int stringLength = LoadString(
                     hResourceDll,
-                    resourceIdentifier,
+                    m_resourceId,
                     resourceString,
                     resourceString.Capacity + 1);
 
-                if (windowCreated == 0)
+                if (stringLength == 0)
                 {
-                    if (!loadedToGet)
+                    if (!alreadyLoaded)
                         FreeLibrary(hResourceDll);
 
                     return;
                 }
 
-                if (!loadedToGet)
+                if (!alreadyLoaded)
                     FreeLibrary(hResourceDll);
 
                 m_localName = resourceString.ToString();
@@ -230,9 +229,8 @@ namespace Autodesk.RalteLix.PropertyManagement
                 string langAbbrev = PropertyUtilities.getLangAbbrev();
                 string strBuild = string.Empty;
 
-                string resourceDllFormatStr = m_resourceDllName;
                 string resourceDllName =
-                    string.Format(resourceDllFormatStr,
+                    string.Format(m_resourceDllName,
                         langAbbrev,
                         ProductInformation.ApplicationMajorVersion,
                         "",

@@ -607,18 +607,14 @@ namespace Autodesk.RalteLix.PropertyManagement
 		{
 			if (m_types == null)
 			{
-				RXObject dbeObj;
-
 				// The initial target object must be a valid object. The initial requirement
 				// was that the target object of a provider could be a null. This requirement
 				// was determined to be invalid after new supporting data was revealed.
-				ObjectId id;
-				id = m_objId.Id;
-				if (id.IsNull) {
+				if (m_objId.Id.IsNull) {
 					return;
 				}
 
-				dbeObj = m_objId.Id.ObjectClass.Create();
+				RXObject dbeObj = m_objId.Id.ObjectClass.Create();
 				using (dbeObj) {
 					getTypes(dbeObj.GetType(), ref m_types);
 				}

@@ -76,15 +76,8 @@ namespace Autodesk.RalteLix.PropertyManagement
 
 				for (ii = 0; ii < nMax; ii++)
 				{
-					object[] parms;
-					object obj;
-					Point3d point;
-
-					parms = new object[1] { ii };
-					obj = t.InvokeMember(MethodGet, BindingFlags.InvokeMethod, null, tObj, parms);
-					
-					point = (Point3d)obj;
-					pts.Add(point);
+					object[] parms = new object[1] { ii };
+					pts.Add((Point3d)t.InvokeMember(MethodGet, BindingFlags.InvokeMethod, null, tObj, parms));
 				}
 			}
 			catch (MissingMethodException) { }
@@ -180,14 +173,8 @@ namespace Autodesk.RalteLix.PropertyManagement
 
 				for (ii = 0; ii < nMax; ii++)
 				{
-					object[] parms;
-					object obj;
-					Point3d point;
-
-					parms = new object[1] { ii };
-					obj = t.InvokeMember(MethodGet, BindingFlags.InvokeMethod, null, tObj, parms);
-					point = (Point3d)obj;
-					pts.Add(point);
+					object[] parms = new object[1] { ii };
+					pts.Add((Point3d)t.InvokeMember(MethodGet, BindingFlags.InvokeMethod, null, tObj, parms));
 				}
 			}
 			catch (MissingMethodException) { }

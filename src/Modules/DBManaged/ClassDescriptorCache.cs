@@ -29,13 +29,7 @@ namespace Autodesk.RalteLix.PropertyManagement
             if (find(type))
                 return true;
 
-            ClassDescriptor descTmp = null;
-            if (m_mapTypeToClassDesc.TryGetValue(type, out descTmp))
-            {
-                desc = descTmp;
-                return true;
-            }
-            return false;
+            return m_mapTypeToClassDesc.TryGetValue(type, out desc);
         }
     }
 }

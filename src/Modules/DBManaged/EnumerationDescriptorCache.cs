@@ -28,13 +28,7 @@ namespace Autodesk.RalteLix.PropertyManagement
             if (find(type))
                 return true;
 
-            EnumerationDescriptor EnumTmp = null;
-            if (m_mapTypeToEnumDesc.TryGetValue(type, out EnumTmp))
-            {
-                desc = EnumTmp;
-                return true;
-            }
-            return false;
+            return m_mapTypeToEnumDesc.TryGetValue(type, out desc);
         }
     }
 }

@@ -280,8 +280,7 @@ namespace Autodesk.RalteLix.PropertyManagement
         /// <returns></returns>
         public object objectAt(int index)
         {
-            ObjectIndex objIndex = (ObjectIndex)index;
-            switch (objIndex)
+            switch ((ObjectIndex)index)
             {
                 case ObjectIndex.TargetObjectIndex1: return this.m_objProps1.TargetObject;
                 case ObjectIndex.TargetObjectIndex2: return this.m_objProps2.TargetObject;
@@ -781,8 +780,7 @@ namespace Autodesk.RalteLix.PropertyManagement
         /// <returns></returns>
         public IObjectProperties objectPropertiesAt(int index)
         {
-			ObjectIndex objIndex = (ObjectIndex)index;
-			return this.objectPropertiesAt(objIndex);
+			return this.objectPropertiesAt((ObjectIndex)index);
         }
 
         /// <summary>

@@ -167,9 +167,7 @@ namespace Autodesk.RalteLix.PropertyManagement
         public string ToString(object value)
         {
             string str = value.ToString();
-            char[] sep = new char[2];
-            sep[0] = ',';
-            sep[1] = ' ';
+            char[] sep = new char[] { ',', ' ' };
             string[] names = str.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             if (names.Length == 0)
             {

@@ -387,8 +387,7 @@ namespace Autodesk.RalteLix.PropertyManagement
         /// <returns>The specified element.</returns>
         public virtual IObjectProperties objectPropertiesAt(int index)
         {
-            ObjectIndex objIndex = (ObjectIndex)index;
-            return objectPropertiesAt(objIndex);
+            return objectPropertiesAt((ObjectIndex)index);
         }
 
         /// <summary>
@@ -766,10 +765,10 @@ namespace Autodesk.RalteLix.PropertyManagement
                                                         object subObject2, 
                                                         IPropertyDescriptor propDesc)
         {
-            PropertyProviderManager pmInterface = PropertyProviderManager.getInstance();
-            if (pmInterface != null)
+            PropertyProviderManager providerManager = PropertyProviderManager.getInstance();
+            if (providerManager != null)
             {
-                return pmInterface.createProvider(subObject1,
+                return providerManager.createProvider(subObject1,
                                                   subObject2,
                                                   propDesc.Name,
                                                   propDesc.DisplayName,
@@ -1020,18 +1019,18 @@ namespace Autodesk.RalteLix.PropertyManagement
             this.initialize();
             if (ParentProvider != null)
             {
-                m_objProps1 = (SimpleObjectProperties)Activator.CreateInstance<TPROPERTIES>();
+                m_objProps1 = Activator.CreateInstance<TPROPERTIES>();
                 m_objProps1.initialize(obj1, ParentProvider.objectPropertiesAt(0));
 
-                m_objProps2 = (SimpleObjectProperties)Activator.CreateInstance<TPROPERTIES>();
+                m_objProps2 = Activator.CreateInstance<TPROPERTIES>();
                 m_objProps2.initialize(obj2, ParentProvider.objectPropertiesAt(1));
             }
             else
             {
-                m_objProps1 = (SimpleObjectProperties)Activator.CreateInstance<TPROPERTIES>();
+                m_objProps1 = Activator.CreateInstance<TPROPERTIES>();
                 m_objProps1.initialize(obj1);
 
-                m_objProps2 = (SimpleObjectProperties)Activator.CreateInstance<TPROPERTIES>();
+                m_objProps2 = Activator.CreateInstance<TPROPERTIES>();
                 m_objProps2.initialize(obj2);
 
                 transferCommonProperties();

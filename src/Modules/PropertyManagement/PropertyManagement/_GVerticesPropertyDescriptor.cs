@@ -58,8 +58,7 @@ namespace Autodesk.RalteLix.PropertyManagement
             if (tObj == null)
                 return null;
 
-            Point3dCollection points = getVertices(tObj);
-            return points;
+            return getVertices(tObj);
         }
         #endregion
 
