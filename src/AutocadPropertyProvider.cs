@@ -38,12 +38,12 @@ namespace Autodesk.RalteLix.PropertyManagement
 
     public PMObjectId objectIdAt(int index)
     {
-      switch(index)
+      switch((ObjectIndex)index)
       {
-        case 0:
+        case ObjectIndex.TargetObjectIndex1:
           AutocadObjectProperties obj1 = m_objProps1 as AutocadObjectProperties;
           return obj1.TargetObjectId;
-        case 1:
+        case ObjectIndex.TargetObjectIndex2:
           AutocadObjectProperties obj2 = m_objProps2 as AutocadObjectProperties;
           return obj2.TargetObjectId;
       }
