@@ -769,10 +769,10 @@ namespace Autodesk.RalteLix.PropertyManagement
             if (providerManager != null)
             {
                 return providerManager.createProvider(subObject1,
-                                                  subObject2,
-                                                  propDesc.Name,
-                                                  propDesc.DisplayName,
-                                                  this);
+                                                      subObject2,
+                                                      propDesc.Name,
+                                                      propDesc.DisplayName,
+                                                      this);
             }
             return null;
         }
