@@ -115,6 +115,7 @@ namespace Autodesk.RalteLix.PropertyManagement
       {
         PropertyUtilities.abort(trans2);
         PropertyUtilities.abort(trans1);
+        return false;
       }
       finally
       {

@@ -362,15 +362,16 @@ namespace Autodesk.RalteLix.PropertyManagement
             else
                 fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
-            XmlSerializer serializer = new XmlSerializer(typeof(ClassDescriptor));
+            using (fs)
+            {
+                XmlSerializer serializer = new XmlSerializer(typeof(ClassDescriptor));
 
-            ClassDescriptor cd = serializer.Deserialize(fs) as ClassDescriptor;
+                ClassDescriptor cd = serializer.Deserialize(fs) as ClassDescriptor;
 
-            cd.m_type = type;
+                cd.m_type = type;
 
-            fs.Close();
-
-            return cd;
+                return cd;
+            }
         }
 
         protected void getTypeStrings(Type type)

@@ -266,7 +266,7 @@ namespace Autodesk.RalteLix.PropertyManagement
             validator.m_namespaces.Add(geomNS);
             validator.m_namespaces.Add(modelerNS);
 
-            FileStream fs = new FileStream(filename("Reverse_Properties"), FileMode.Create);
+            using FileStream fs = new FileStream(filename("Reverse_Properties"), FileMode.Create);
             XmlSerializer serializer = new XmlSerializer(typeof(ClassValidator));
             serializer.Serialize(fs, validator);
             fs.Close();
@@ -278,7 +278,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 
             try
             {
-                FileStream fs = new FileStream(filename("Properties"), FileMode.Open);
+                using FileStream fs = new FileStream(filename("Properties"), FileMode.Open);
                 XmlSerializer serializer = new XmlSerializer(typeof(ClassValidator));
 
                 validator = serializer.Deserialize(fs) as ClassValidator;

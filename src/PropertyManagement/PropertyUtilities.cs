@@ -381,7 +381,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 
             registryProductRootKey += @"\InstalledUILanguages";
 
-            RegistryKey rootKey =
+            using RegistryKey rootKey =
                 Registry.LocalMachine.OpenSubKey(registryProductRootKey);
 
             if ( rootKey == null )
@@ -414,7 +414,7 @@ namespace Autodesk.RalteLix.PropertyManagement
             string registryProductRootKey =
                 HostApplicationServices.Current.MachineRegistryProductRootKey;
 
-            RegistryKey rootKey =
+            using RegistryKey rootKey =
                 Registry.LocalMachine.OpenSubKey(registryProductRootKey);
 
             if (rootKey == null)
@@ -482,7 +482,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 
                 registryProductRootKey += @"\AcPropertyManagement\PropertyProviders";
 
-                RegistryKey rootKey =
+                using RegistryKey rootKey =
                     Registry.LocalMachine.OpenSubKey(registryProductRootKey);
 
                 if (rootKey == null)
@@ -790,28 +790,28 @@ namespace Autodesk.RalteLix.PropertyManagement
                         case BuiltinType.Angle:
                             return
                                 EqualityUtility.FuzzyEqualAngles(
-                                    (double)value1,
-                                    (double)value2);
+                                    Convert.ToDouble(value1),
+                                    Convert.ToDouble(value2));
                         case BuiltinType.Area:
                             return
                                 EqualityUtility.FuzzyEqualAreas(
-                                    (double)value1,
-                                    (double)value2);
+                                    Convert.ToDouble(value1),
+                                    Convert.ToDouble(value2));
                         case BuiltinType.Length:
                             return
                                 EqualityUtility.FuzzyEqualDistances(
-                                    (double)value1,
-                                    (double)value2);
+                                    Convert.ToDouble(value1),
+                                    Convert.ToDouble(value2));
                         case BuiltinType.Volume:
                             return
                                 EqualityUtility.FuzzyEqualVolumes(
-                                    (double)value1,
-                                    (double)value2);
+                                    Convert.ToDouble(value1),
+                                    Convert.ToDouble(value2));
                         default:
                             return
                                 EqualityUtility.FuzzyEqualValues(
-                                    (double)value1,
-                                    (double)value2,
+                                    Convert.ToDouble(value1),
+                                    Convert.ToDouble(value2),
                                     EqualityUtility.DistanceTolerance);
                     }
                 }
@@ -961,15 +961,19 @@ namespace Autodesk.RalteLix.PropertyManagement
             }
             catch (Autodesk.AutoCAD.Runtime.Exception)
             {
+                ok = false;
             }
             catch (System.Reflection.TargetInvocationException)
             {
+                ok = false;
             }
             catch (System.MissingMethodException)
             {
+                ok = false;
             }
             catch (System.Exception)
             {
+                ok = false;
             }
 
             return ok;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -72,6 +73,29 @@ namespace AcPropertyManagement.Tests
             Assert.Equal("*Right", read.ToString(Sides.Right));
             Assert.Equal("*Left, *Top", read.ToString(Sides.Left | Sides.Top));
             Assert.Throws<InvalidOperationException>(() => new EnumerationDescriptor().buildItems());
+        }
+
+        [Fact]
+        public void AMalformedFileIsReleasedWhenItsReadFails()
+        {
+            string classFile = PropertyUtilities.getStorageName(typeof(Gauge)), enumFile = PropertyUtilities.getStorageName(typeof(Sides));
+            string validatorFile = ClassValidator.filename("Properties"), validatorXml = File.ReadAllText(validatorFile);
+            File.WriteAllText(classFile, "<ClassDescriptor>");
+            File.WriteAllText(enumFile, "<EnumerationDescriptor>");
+            File.WriteAllText(validatorFile, "<ClassValidator>");
+            try
+            {
+                ClassValidator validator = null;
+                Assert.Throws<InvalidOperationException>(() => ClassDescriptor.read(typeof(Gauge)));
+                Assert.Throws<InvalidOperationException>(() => EnumerationDescriptor.read(typeof(Sides)));
+                Assert.Throws<InvalidOperationException>(() => ClassValidator.initialize(ref validator));
+                foreach (string file in new[] { classFile, enumFile, validatorFile })
+                    new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
+            finally
+            {
+                File.WriteAllText(validatorFile, validatorXml);
+            }
         }
 
         [Fact]

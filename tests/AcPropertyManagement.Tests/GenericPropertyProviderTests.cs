@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Autodesk.RalteLix.PropertyManagement;
 using Xunit;
 
@@ -27,6 +28,28 @@ namespace AcPropertyManagement.Tests
             Assert.Equal(1, provider.indexOf(provider.objectAt(1)));
             provider.AllowNullObjects = false;
             Assert.False(provider.objectPropertiesAt(0).AllowNullObjects);
+        }
+
+        [Fact]
+        public void AValueThatCannotBeReadFailsTheCollection()
+        {
+            Descriptors.Write(typeof(Gauge));
+
+            Assert.False(new GenericPropertyProvider(new Gauge(), new Gauge()).collectProperties());
+            Assert.False(new GenericObjectProperties(new Gauge()).collectProperties());
+        }
+
+        [Fact]
+        public void AnInheritedPropertyLeftOutOfComparisonsIsStillListed()
+        {
+            Descriptors.Write(typeof(Panel), typeof(WidePanel));
+            Descriptors.Exclude(typeof(Panel), "Label");
+            GenericObjectProperties props = new GenericObjectProperties(new WidePanel());
+
+            Assert.True(props.collectProperties());
+            File.Delete(PropertyUtilities.getStorageName(typeof(WidePanel)));
+
+            Assert.NotNull(Descriptors.Find(props.PropertyDescriptors, "Label"));
         }
 
         [Fact]

@@ -70,6 +70,7 @@ namespace AcPropertyManagement.Tests
             Assert.False(PropertyUtilities.valuesAreEqual(1.0, 1.000002, unit(BuiltinType.Length)));
             Assert.False(PropertyUtilities.valuesAreEqual(1.0, 1.0000005, unit(BuiltinType.Angle)));
             Assert.True(PropertyUtilities.valuesAreEqual(1.0, 1.000000005, unit(BuiltinType.Angle)));
+            Assert.True(PropertyUtilities.valuesAreEqual(3.0, 3, unit(BuiltinType.Length)));
         }
 
         [Fact]

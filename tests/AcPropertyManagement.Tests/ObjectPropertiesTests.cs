@@ -29,6 +29,8 @@ namespace AcPropertyManagement.Tests
             Assert.Equal(new[] { "*Item 1", "*Item 2" }, Descriptors.DisplayNames(items.PropertyDescriptors));
             Assert.Equal(1, items.getValue((IPropertyDescriptor)items.PropertyDescriptors[0]));
             Assert.Equal(2, items.getValue((IPropertyDescriptor)items.PropertyDescriptors[1]));
+            ((Counts)items.TargetObject).RemoveAt(1);
+            Assert.False(items.collectValues());
         }
 
         [Fact]

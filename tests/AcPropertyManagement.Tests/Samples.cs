@@ -52,6 +52,14 @@ namespace AcPropertyManagement.Tests
         public Point3d Position { get; set; }
     }
 
+    public class Gauge
+    {
+        public double Reading
+        {
+            get { throw new InvalidOperationException(); }
+        }
+    }
+
     /// <summary>
     /// Provides the properties of two shelves' top panels.
     /// </summary>

@@ -31,6 +31,10 @@ namespace AcPropertyManagement.Tests
         {
         }
 
+        public LineProvider(bool supportsSubclasses) : base(supportsSubclasses)
+        {
+        }
+
         protected override string getLocalString()
         {
             return "Line";
@@ -116,6 +120,8 @@ namespace AcPropertyManagement.Tests
             LineProvider oneNull = new LineProvider(open(line), null, null);
             Assert.True(oneNull.collectProperties());
             Assert.Equal(string.Empty, oneNull.objectPropertiesAt(1).getFormattedValue((IPropertyDescriptor)oneNull.PropertyDescriptors[0]));
+            oneNull.AllowNullObjects = false;
+            Assert.False(oneNull.collectProperties());
 
             LineProvider byId = new LineProvider(line, same, null);
             Assert.True(byId.collectProperties());
@@ -137,6 +143,8 @@ namespace AcPropertyManagement.Tests
                 Assert.Equal("Axis", provider.Name);
                 Assert.Same(line, provider.objectAt(0));
                 Assert.Null(new LineProviderFactory().createProvider(new Panel(), null, null));
+            Assert.True(new LineProvider(true).supportsType(typeof(Line)));
+            Assert.False(new LineProvider(true).supportsType(typeof(Curve)));
             }
             finally
             {

@@ -128,6 +128,7 @@ namespace Autodesk.RalteLix.PropertyManagement
                     }
                     catch
                     {
+                        ret = false;
                     }
                     m_propValues.Add(pdesc, val);
                 }

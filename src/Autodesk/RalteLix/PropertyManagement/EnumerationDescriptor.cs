@@ -147,7 +147,7 @@ namespace Autodesk.RalteLix.PropertyManagement
         /// <returns>An <c>EnumerationDescriptor</c> instance.</returns>
         public static EnumerationDescriptor read(Type type)
         {
-            FileStream fsReadXml = new FileStream(PropertyUtilities.getStorageName(type), FileMode.Open, FileAccess.Read);
+            using FileStream fsReadXml = new FileStream(PropertyUtilities.getStorageName(type), FileMode.Open, FileAccess.Read);
             XmlSerializer serializer = new XmlSerializer(typeof(EnumerationDescriptor));
             EnumerationDescriptor descriptor = new EnumerationDescriptor();
             descriptor = (EnumerationDescriptor)serializer.Deserialize(fsReadXml);

@@ -213,7 +213,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 					{
 						continue;
 					}
-					if (!propDesc.UsedInCompare)
+					if (ComparablePropertiesOnly && !propDesc.UsedInCompare)
 					{
 						continue;
 					}
@@ -490,6 +490,7 @@ namespace Autodesk.RalteLix.PropertyManagement
 				}
 				catch
 				{
+					result = false;
 				}
 				m_propValues.Add(propDesc, value);
 

@@ -681,6 +681,9 @@ namespace Autodesk.RalteLix.PropertyManagement
 
             bool isEqual = true;
 
+            if (objectProperties() == null)
+                return false;
+
             foreach (IPropertyDescriptor pd in objectProperties().PropertyDescriptors)
             {
                 isEqual = true;
@@ -1062,7 +1065,7 @@ namespace Autodesk.RalteLix.PropertyManagement
             if (this.SupportSubclassesForValidity)
             {
                 // is the passed in type derived from our supported type...
-                return type.IsSubclassOf(typeof(TTYPE));
+                return type == typeof(TTYPE) || type.IsSubclassOf(typeof(TTYPE));
             }
             else
                 return(type == typeof(TTYPE));
