@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.RalteLix.PropertyManagement;
+using AcPropertyManagement.Tests.DatabaseServices;
 using Xunit;
 
 namespace AcPropertyManagement.Tests
@@ -53,6 +54,8 @@ namespace AcPropertyManagement.Tests
             Assert.Contains("Documenting OpenMode...\n", printed);
             Assert.Equal(2, EnumerationDescriptor.read(typeof(OpenMode)).Enumerations.Count);
             Assert.EndsWith("Invalid input", Drawing.Type(m_plugin.ReportByAssembly));
+            Type[] types = typeof(InteropMarker).Assembly.GetTypes();
+            Assert.Contains("Skipping " + types[types.Length - 1].Name, Drawing.Type(m_plugin.ReportByAssembly, types[0].Assembly.Location));
         }
 
         [Fact]
@@ -83,6 +86,10 @@ namespace AcPropertyManagement.Tests
 
             Assert.Contains("Line: Length: same.\n", Drawing.Type(m_plugin.Compare, first, sameLength));
             Assert.Contains("Line: Length: different.\n", Drawing.Type(m_plugin.Compare, first, shorter));
+            Descriptors.Write(typeof(Note));
+            string notes = Drawing.Type(m_plugin.Compare, Drawing.Add(db, new Note()), Drawing.Add(db, new Note { Parts = 1 }));
+            Assert.Contains("Note: Text: same.\n", notes);
+            Assert.Contains("Note: Share: exception.\n", notes);
             Assert.Equal("First object to compare: ", Drawing.Type(m_plugin.Compare, ""));
             Assert.Equal("First object to compare: Second object to compare: ", Drawing.Type(m_plugin.Compare, first, "FFFF"));
         }

@@ -61,6 +61,21 @@ namespace AcPropertyManagement.Tests
     }
 
     /// <summary>
+    /// A drawing object with a property that may be null, and one that throws when it has no parts.
+    /// </summary>
+    public class Note : Entity
+    {
+        public string Text { get; set; }
+
+        public int Parts { get; set; }
+
+        public int Share
+        {
+            get { return 12 / Parts; }
+        }
+    }
+
+    /// <summary>
     /// Provides the properties of two shelves' top panels.
     /// </summary>
     public class TopPanelFactory : IPropertyProviderFactory
@@ -76,5 +91,15 @@ namespace AcPropertyManagement.Tests
         {
             get { return new ArrayList { typeof(Shelf) }; }
         }
+    }
+}
+
+namespace AcPropertyManagement.Tests.DatabaseServices
+{
+    /// <summary>
+    /// A documented type whose name marks it as Interop and that implements a single interface.
+    /// </summary>
+    public class InteropMarker : Autodesk.AutoCAD.Runtime.RXObject
+    {
     }
 }

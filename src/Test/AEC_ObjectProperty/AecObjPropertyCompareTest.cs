@@ -46,7 +46,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 
 		public ClassDescriptor Read()
 		{
-			FileStream fs = new FileStream( m_filename, FileMode.OpenOrCreate );
+			using FileStream fs = new FileStream( m_filename, FileMode.OpenOrCreate );
 			XmlSerializer xml = new XmlSerializer( typeof( ClassDescriptor ) );
 			ClassDescriptor c = new ClassDescriptor();
 			// Deserialize() returns object; need to cast to ClassDescriptor.
@@ -57,7 +57,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 
 		public void Write( Type type )
 		{
-			FileStream fs = new FileStream( m_filename, FileMode.Create );
+			using FileStream fs = new FileStream( m_filename, FileMode.Create );
 			if( ClassValidator.isEnumeration( type ) )
 			{
 				EnumerationDescriptor ed = new EnumerationDescriptor( type );
@@ -196,13 +196,14 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 			{
 				Object obj1Value = null;
 				Object obj2Value = null;
+				bool failed = false;
 				try
 				{
 					obj1Value = obj1.GetType().InvokeMember( methodName, BindingFlags.GetProperty, null, obj1, null );
 					obj2Value = obj2.GetType().InvokeMember( methodName, BindingFlags.GetProperty, null, obj2, null );
 
 					// Check to see if it's a managed type.
-					if( !PropertyUtilities.isSystemType( obj1Value.GetType() ) )
+					if( obj1Value != null && !PropertyUtilities.isSystemType( obj1Value.GetType() ) )
 					{
 						continue;
 					}
@@ -213,8 +214,9 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 				}
 				catch
 				{
+					failed = true;
 				}
-				if( obj1Value == null && obj2Value == null )
+				if( failed )
 				{
 					ed.WriteMessage( "{0}: {1}: exception.\n", type.Name, methodName );
 					continue;
@@ -273,8 +275,9 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 				Reporter( assembly );
 				t.Commit();
 			}
-			catch( System.Exception )
+			catch( System.Exception ex )
 			{
+				ed.WriteMessage( ex.Message );
 				t.Abort();
 			}
 		}
@@ -305,8 +308,9 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 				Reporter( assembly );
 				t.Commit();
 			}
-			catch( System.Exception )
+			catch( System.Exception ex )
 			{
+				ed.WriteMessage( ex.Message );
 				t.Abort();
 			}
 		}
@@ -338,8 +342,9 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 				ReverseReporter( assembly );
 				t.Commit();
 			}
-			catch( System.Exception )
+			catch( System.Exception ex )
 			{
+				ed.WriteMessage( ex.Message );
 				t.Abort();
 			}
 		}
@@ -370,7 +375,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		if( baseType.FullName.IndexOf( "Interop" ) != -1 )
 		{
 			Type[] interfaces = baseType.GetInterfaces();
-			if( interfaces.Length == 0 )
+			if( interfaces.Length < 2 )
 				return;
 			MethodInfo[] aMInfos = interfaces[ 0 ].GetMethods( BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly );
 			PropertyInfo[] aPInfos = interfaces[ 0 ].GetProperties( BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly );
@@ -466,6 +471,8 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		if( baseType.FullName.IndexOf( "Interop" ) != -1 )
 		{
 			Type[] interfaces = baseType.GetInterfaces();
+			if( interfaces.Length < 2 )
+				return;
 			MethodInfo[] aMInfos = interfaces[ 0 ].GetMethods( BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly );
 			PropertyInfo[] aPInfos = interfaces[ 0 ].GetProperties( BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly );
 
@@ -515,7 +522,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 		string path = Path.Combine( Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location ), @"Reverse_Properties" );
 		string filename = string.Format( @"{0}.{1}.reverse.xml", baseType.Namespace, baseType.Name );
 		string fullFilename = Path.Combine( path, filename );
-		FileStream fs = new FileStream( fullFilename, FileMode.Create );
+		using FileStream fs = new FileStream( fullFilename, FileMode.Create );
 
 		if( ClassValidator.isEnumeration( baseType ) )
 		{
@@ -655,12 +662,14 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 				}
 				t.Commit();
 			}
-			catch( System.Reflection.ReflectionTypeLoadException )
+			catch( System.Reflection.ReflectionTypeLoadException ex )
 			{
+				ed.WriteMessage( ex.Message );
 				t.Abort();
 			}
-			catch( System.Exception )
+			catch( System.Exception ex )
 			{
+				ed.WriteMessage( ex.Message );
 				t.Abort();
 			}
 		}
@@ -712,7 +721,7 @@ public class AecObjCompareTest : Autodesk.AutoCAD.Runtime.IExtensionApplication
 						{
 							lt.Abort();
 						}
-						finally{ obj.Dispose(); }
+						finally{ if( obj != null ) obj.Dispose(); }
 					}
 				}
 				ts2 = DateTime.Now - start2;
