@@ -143,8 +143,8 @@ namespace AcPropertyManagement.Tests
                 Assert.Equal("Axis", provider.Name);
                 Assert.Same(line, provider.objectAt(0));
                 Assert.Null(new LineProviderFactory().createProvider(new Panel(), null, null));
-            Assert.True(new LineProvider(true).supportsType(typeof(Line)));
-            Assert.False(new LineProvider(true).supportsType(typeof(Curve)));
+                Assert.True(new LineProvider(true).supportsType(typeof(Line)));
+                Assert.False(new LineProvider(true).supportsType(typeof(Curve)));
             }
             finally
             {

@@ -681,10 +681,11 @@ namespace Autodesk.RalteLix.PropertyManagement
 
             bool isEqual = true;
 
-            if (objectProperties() == null)
+            IObjectProperties objProps = objectProperties();
+            if (objProps == null)
                 return false;
 
-            foreach (IPropertyDescriptor pd in objectProperties().PropertyDescriptors)
+            foreach (IPropertyDescriptor pd in objProps.PropertyDescriptors)
             {
                 isEqual = true;
 
